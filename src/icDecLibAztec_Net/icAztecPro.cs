@@ -312,6 +312,11 @@ namespace icDecLibAztec_Net
         {
             get { return (FCount); }
         }
+        // Декодированный штрихкод
+        public TAztec_Info Info
+        {
+            get { return (FInfo); }
+        }
         public Int32 DecodeImage(System.Drawing.Bitmap image)
         {
             if (!CreateOptions())
