@@ -283,11 +283,11 @@ namespace icDecLibAztec_Net
         {
             get
             {
-                return (AZ_QUALITY_MASK)(this.optmode.qzMode == 0 ? 0 : 32767);
+                return (AZ_QUALITY_MASK)(this.optmode.qualityMask == 0 ? 0 : 32767);
             }
             set
             {
-                this.optmode.qzMode = (Int32)value;
+                this.optmode.qualityMask = (Int32)value;
                 optmode_Changed = true;
             }
         }
