@@ -47,14 +47,13 @@ struct TOptions
 enum { AZ_NotFound_Error = -1, AZ_Data_RS_Error = -8, AZ_NOMEMORY = -99 };
 enum { BLACKONWHITE = 0, WHITEONBLACK = 1, ANY = 2 };
 
-static ZXing::Results Read(const TOptions* o, const std::vector<uint8_t>& pixels, int32_t rows,
-    int32_t cols)
+static ZXing::Results Read(const TOptions* o, const std::vector<uint8_t>& pixels)
 {
     ZXing::DecodeHints hints;
     hints.setFormats(ZXing::BarcodeFormat::Aztec);
     hints.setMaxNumberOfSymbols(o->mode.maxAZCount);
     hints.setReturnErrors(true);
-    return (ZXing::ReadBarcodes(ZXing::ImageView(pixels.data(), cols, rows, ZXing::ImageFormat::Lum), hints));
+    return (ZXing::ReadBarcodes(ZXing::ImageView(pixels.data(), o->cols, o->rows, ZXing::ImageFormat::Lum), hints));
 }
 
 // Symbol contrast, in percent, from the grey levels inside the symbol's corners.
@@ -123,18 +122,19 @@ extern "C"
         o->infos.clear();
         if (rows > o->decoder->maxRow || cols > o->decoder->maxCol)
             return (AZ_NOMEMORY);
-        std::vector<uint8_t> pixels(bits, bits + (size_t)rows * cols);
-        o->picture = pixels;
+        o->picture.assign(bits, bits + (size_t)rows * cols);
         o->rows = rows;
         o->cols = cols;
-        std::vector<uint8_t> inverted(pixels);
-        for (uint8_t& v : inverted)
-            v = 255 - v;
         ZXing::Results found;
         if (o->mode.cellColor != WHITEONBLACK)
-            found = Read(o, pixels, rows, cols);
+            found = Read(o, o->picture);
         if (o->mode.cellColor == WHITEONBLACK || (o->mode.cellColor == ANY && !AnyValid(found)))
-            found = Read(o, inverted, rows, cols);
+        {
+            std::vector<uint8_t> inverted(o->picture);
+            for (uint8_t& v : inverted)
+                v = 255 - v;
+            found = Read(o, inverted);
+        }
         bool rsError = false;
         for (ZXing::Result& r : found)
         {
