@@ -283,7 +283,7 @@ namespace icDecLibAztec_Net
         {
             get
             {
-                return (AZ_QUALITY_MASK)(this.optmode.qualityMask == 0 ? 0 : 32767);
+                return (this.optmode.qualityMask == 0 ? AZ_QUALITY_MASK.NO : AZ_QUALITY_MASK.ALL);
             }
             set
             {
@@ -320,7 +320,7 @@ namespace icDecLibAztec_Net
         public Int32 DecodeImage(System.Drawing.Bitmap image)
         {
             if (!CreateOptions())
-                return (-100);
+                return ((Int32)AZ_REJECTION_REASONS.AZ_UNKNOWN);
             Int32 height = image.Height;
             Int32 width = image.Width;
             // One grey-level byte per pixel, row by row. For example, a 640 x 480 image gives
