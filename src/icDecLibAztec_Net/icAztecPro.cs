@@ -148,7 +148,6 @@ namespace icDecLibAztec_Net
             // until Dispose.
             D = Connect_AZ_Decoder(MaxRowQ, MaxColQ);
             this.optmode.maxAZCount = 1;
-            this.optmode.maxAZCount = 1;
             this.optmode.speedMode = 0;
             this.optmode.cellColor = 0;
             this.optmode.qualityMask = 0;
