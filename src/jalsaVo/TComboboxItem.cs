@@ -15,13 +15,10 @@ namespace jalsaVo
             return FText;
         }
 
-        System.Type type;
-
         private string FText = "";
         private T FTag = default(T);
         public TComboboxItem(T aTag)
         {
-            type = typeof(T);
             FTag = aTag;
             FText = TComboboxItem<T>.GetEnumDescription(FTag);
         }

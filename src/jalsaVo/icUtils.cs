@@ -29,14 +29,12 @@ namespace jalsaVo
                 // Indexed formats map each palette entry once to its gray level, so per-pixel work
                 // is one table lookup.
                 Byte[] pal = new Byte[256];
-                int stride;
                 switch (sch)
                 {
                     case PixelFormat.Format1bppIndexed:
                     case PixelFormat.Format4bppIndexed:
                     case PixelFormat.Format8bppIndexed:
-                        ColorPalette p = null;
-                        p = image.Palette;
+                        ColorPalette p = image.Palette;
                         for (int i = 0; i < p.Entries.Length; i++)
                         {
                             Color c = p.Entries[i];
@@ -56,9 +54,6 @@ namespace jalsaVo
                     default:
                         throw new Exception("цветовая схема " + image.PixelFormat.ToString() + " не поддерживается!");
                 }
-                // The value stored in stride is never read below; rows are addressed with
-                // bd.Stride directly.
-                stride = bd.Stride / bd.Width;
                 fixed (Byte* p = &array[0])
                 {
                     for (int i = 0; i < h; i++)
