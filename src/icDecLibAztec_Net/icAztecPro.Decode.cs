@@ -13,7 +13,7 @@ namespace icDecLibAztec_Net
             Int32 ret;
             fixed (Byte* p = bits)
             {
-                ret = Decode_AZ_Bits(O, rowcount, colcount, new IntPtr(p));
+                ret = Decode_AZ_Bits(FOptions, rowcount, colcount, new IntPtr(p));
             }
             if (ret < 0)
                 FRejectionReason = (AZ_REJECTION_REASONS)ret;
@@ -27,7 +27,7 @@ namespace icDecLibAztec_Net
         /// </summary>
         private unsafe TAztec_Info Get_AZ_Info(Int32 InfoIndex)
         {
-            IntPtr p = Get_AZ_Info(O, InfoIndex);
+            IntPtr p = Get_AZ_Info(FOptions, InfoIndex);
             if (p == IntPtr.Zero)
                 return (null);
             return (new TAztec_Info(this, (TAztec_Info_Internal*)p));

@@ -127,8 +127,8 @@ namespace icDecLibAztec_Net
         private TAZ_OptMode optmode;
 
         private Int32 FCount = 0;
-        private IntPtr O = IntPtr.Zero;
-        private IntPtr D = IntPtr.Zero;
+        private IntPtr FOptions = IntPtr.Zero;
+        private IntPtr FDecoder = IntPtr.Zero;
 
         /// <summary>
         /// This starts true so the first DecodeImage always creates the options.
@@ -146,7 +146,7 @@ namespace icDecLibAztec_Net
         {
             // The row and column limits go to the native decoder unchanged, and the handle is held
             // until Dispose.
-            D = Connect_AZ_Decoder(MaxRowQ, MaxColQ);
+            FDecoder = Connect_AZ_Decoder(MaxRowQ, MaxColQ);
             this.optmode.maxAZCount = 1;
             this.optmode.speedMode = 0;
             this.optmode.cellColor = 0;
@@ -185,12 +185,12 @@ namespace icDecLibAztec_Net
             // The options are created from the decoder, so they are released before the decoder is
             // disconnected.
             DeleteOption();
-            if (D != IntPtr.Zero)
+            if (FDecoder != IntPtr.Zero)
             {
-                Disconnect_AZ_Decoder(ref D);
+                Disconnect_AZ_Decoder(ref FDecoder);
                 // Zeroing the handle lets Dispose run more than once, as happens with Dispose
                 // followed by the finalizer, without disconnecting twice.
-                D = IntPtr.Zero;
+                FDecoder = IntPtr.Zero;
             }
             if (disposing)
             {
@@ -200,9 +200,9 @@ namespace icDecLibAztec_Net
         }
         private void DeleteOption()
         {
-            if (O != IntPtr.Zero)
+            if (FOptions != IntPtr.Zero)
             {
-                Delete_AZ_Options(ref O);
+                Delete_AZ_Options(ref FOptions);
             }
         }
         #endregion IDisposable methods
@@ -352,7 +352,7 @@ namespace icDecLibAztec_Net
         /// </summary>
         public Int32 GetDebugProperty(Int32 PropIndex, Int32 Row, Int32 Col)
         {
-                return (Get_AZ_DebugProp(O, PropIndex, Row, Col));
+                return (Get_AZ_DebugProp(FOptions, PropIndex, Row, Col));
         }
         #endregion
         // Дескриптор параметров декодера
@@ -363,15 +363,15 @@ namespace icDecLibAztec_Net
             if (optmode_Changed)
             {
                 DeleteOption();
-                // Clearing O is what makes the check below fall through to Create_AZ_Options after
-                // a change.
-                O = IntPtr.Zero;
+                // Clearing FOptions is what makes the check below fall through to Create_AZ_Options
+                // after a change.
+                FOptions = IntPtr.Zero;
             }
-            if (O != IntPtr.Zero)
+            if (FOptions != IntPtr.Zero)
                 return (true);
-            // The native options are built from a copy of optmode and tied to decoder D, so D must
-            // be connected first.
-            O = Create_AZ_Options(D, ref optmode);
+            // The native options are built from a copy of optmode and tied to FDecoder, so FDecoder
+            // must be connected first.
+            FOptions = Create_AZ_Options(FDecoder, ref optmode);
             optmode_Changed = false;
             return (true);
         }
